@@ -164,12 +164,10 @@ namespace BaseModule
                             unitConfig.xmlName = name;
                             unitConfig.ConfigValue = value;
                             int judge = 0;
-                            // Only odd-indexed template children are checked, which assumes
-                            // elements alternate with whitespace text nodes; for example, with
-                            // three child nodes only index 1 is checked.
-                            for (int n = 0; 2 * n + 1 < model.Count; n++)
+                            // Every template component is checked for one of the same name.
+                            for (int n = 0; n < model.Count; n++)
                             {
-                                var ss = root.ChildNodes.Item(2 * n + 1);
+                                var ss = root.ChildNodes.Item(n);
                                 var ss1 = ss.Name;
                                 int a = ss1.CompareTo(modelName);
                                 if (a == 0)
@@ -231,15 +229,13 @@ namespace BaseModule
                 doc.Load(strModuleFilePath);
                 var root = doc.DocumentElement;
                 var components = root.ChildNodes;
-                // Components are taken from odd positions only, assuming each element follows a
-                // whitespace text node; for example, 7 child nodes give 3 components, at indexes
-                // 1, 3 and 5.
-                for (int i = 0; i < components.Count / 2; i++)
+                // Every child of the root is a component.
+                for (int i = 0; i < components.Count; i++)
                 {
                     InfoFileModule info = new InfoFileModule();
                     info.ModuleList = new List<List<ConfigSection>>();
                     info.ConfigAttribute = new Dictionary<string, string>();
-                    var component = components.Item(2 * i + 1);
+                    var component = components.Item(i);
                     var name = component.Name;
                     info.ConfigName = name;
                     var attrs = component.Attributes;
@@ -389,7 +385,7 @@ namespace BaseModule
         }
 
         /// <summary>
-        /// Reads a template file directly, giving each odd-indexed component one unit of fields
+        /// Reads a template file directly, giving each component one unit of fields
         /// with names taken from its Name, PDMName and CADName attributes and no values.
         /// </summary>
         public List<InfoFileModule> ReadXML2(string strXMLFilePath)
@@ -410,11 +406,10 @@ namespace BaseModule
                 var root = doc.DocumentElement;
                 var model = root.ChildNodes;
                 List<InfoFileModule> listIFM = new List<InfoFileModule>();
-                // Uses the same odd-index rule as GetListInfoFileModule, so the template is
-                // expected to keep whitespace text nodes between elements.
-                for (int i = 0; i < model.Count/2; i++)
+                // Every child of the root is a component, as in GetListInfoFileModule.
+                for (int i = 0; i < model.Count; i++)
                 {
-                    var component = model.Item(2 * i + 1);
+                    var component = model.Item(i);
                     InfoFileModule ifm = new InfoFileModule();
                     ifm.ConfigAttribute = new Dictionary<string, string>();
                     ifm.ModuleList = new List<List<ConfigSection>>();  // UnitList           
