@@ -400,7 +400,6 @@ namespace BaseModule
                     return new List<InfoFileModule>();
                 }
                 var doc = new XmlDocument();
-                var doc1 = new XmlDocument();
                 doc.XmlResolver = null;
                 doc.Load(strModuleFilePath);
                 var root = doc.DocumentElement;
@@ -426,21 +425,21 @@ namespace BaseModule
                         ifm.ConfigAttribute.Add(attrName, attrValue);
                     }
                     List<ConfigSection> listConfig = new List<ConfigSection>();
-                    var attrss = component.FirstChild;
+                    var field = component.FirstChild;
                     var name = "";
                     var value = "";
-                    while (attrss != null)
+                    while (field != null)
                     {
-                        var child = attrss.Attributes;
+                        var fieldAttrs = field.Attributes;
                         // 将属性的子属性getATTRIBUTE存放到listConfig中
                         name = "";
                         value = "";
                         ConfigSection unitConfig = new ConfigSection();
-                        for (int j = 0; j < child.Count; j++)
+                        for (int j = 0; j < fieldAttrs.Count; j++)
                         {
-                            var attrss1 = child[j];
-                            name = attrss1.Name;
-                            value = attrss1.Value;
+                            var attr = fieldAttrs[j];
+                            name = attr.Name;
+                            value = attr.Value;
                             if (name.CompareTo("Name") == 0)
                             {
                                 unitConfig.xmlName = value;
@@ -456,7 +455,7 @@ namespace BaseModule
                                 
                         }
                         listConfig.Add(unitConfig);
-                        attrss = attrss.NextSibling;
+                        field = field.NextSibling;
                         
                     }
 
