@@ -151,15 +151,15 @@ namespace BaseModule
                     while (unit != null) 
                     {
                         List<ConfigSection> listConfig = new List<ConfigSection>();
-                        var attrss = unit.Attributes;
+                        var unitAttrs = unit.Attributes;
                         var name = "";
                         var value = "";
                         // 将属性的子属性getATTRIBUTE存放到listConfig中
-                        for (int j = 0; j < attrss.Count; j++)
+                        for (int j = 0; j < unitAttrs.Count; j++)
                         {
-                            var attrss1 = attrss[j];
-                            name = attrss1.Name;
-                            value = attrss1.Value;
+                            var unitAttr = unitAttrs[j];
+                            name = unitAttr.Name;
+                            value = unitAttr.Value;
                             ConfigSection unitConfig = new ConfigSection();
                             unitConfig.xmlName = name;
                             unitConfig.ConfigValue = value;
@@ -167,26 +167,24 @@ namespace BaseModule
                             // Every template component is checked for one of the same name.
                             for (int n = 0; n < model.Count; n++)
                             {
-                                var ss = root.ChildNodes.Item(n);
-                                var ss1 = ss.Name;
-                                int a = ss1.CompareTo(modelName);
-                                if (a == 0)
+                                var templateComponent = model.Item(n);
+                                if (templateComponent.Name.CompareTo(modelName) == 0)
                                 {
-                                    var child = ss.FirstChild;
+                                    var child = templateComponent.FirstChild;
                                     while (child != null)
                                     {
-                                        var conchild = child.Attributes;
+                                        var childAttrs = child.Attributes;
                                         // Template field elements are read by position: the first
                                         // attribute is the field name, the second the product-data
                                         // name and the third the CAD name; fewer than three
                                         // attributes throw.
-                                        if (conchild[0].Value.CompareTo(name) == 0)
+                                        if (childAttrs[0].Value.CompareTo(name) == 0)
                                         {
                                             // No break follows a match, so when several template
                                             // entries share the name, the last one wins.
                                             judge = 1;
-                                            unitConfig.PDMName = conchild[1].Value;
-                                            unitConfig.CADName = conchild[2].Value;
+                                            unitConfig.PDMName = childAttrs[1].Value;
+                                            unitConfig.CADName = childAttrs[2].Value;
                                         }
                                         child = child.NextSibling;
                                     }
