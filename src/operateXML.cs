@@ -86,7 +86,7 @@ namespace BaseModule
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
                 return false;
             }
             return true;
@@ -208,7 +208,7 @@ namespace BaseModule
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
                 return new List<InfoFileModule>();
             }
         }
@@ -277,7 +277,7 @@ namespace BaseModule
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
                 return new List<InfoFileModule>();
             }
         }
@@ -377,7 +377,7 @@ namespace BaseModule
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
                 return new Hashtable();
             }
         }
@@ -464,7 +464,7 @@ namespace BaseModule
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
                 return new List<InfoFileModule>();
             }
         }
