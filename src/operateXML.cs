@@ -136,14 +136,10 @@ namespace BaseModule
                     var attrs = component.Attributes;
                     for (int j = 0; j < attrs.Count; j++)
                     {
-                        var name = "";
-                        var value = "";
                         var attr = attrs[j];
-                        name = attr.Name;
-                        value = attr.Value;
                         // Add throws on a repeated name, which ends the whole read through the
                         // catch below.
-                        ifm.ConfigAttribute.Add(name, value);
+                        ifm.ConfigAttribute.Add(attr.Name, attr.Value);
                     }
                     // Every child node is treated as a unit, including whitespace or comment nodes
                     // if the document keeps them; Attributes is null for such nodes.
@@ -415,12 +411,8 @@ namespace BaseModule
                     var attrs = component.Attributes;
                     for (int j = 0; j < attrs.Count; j++)
                     {
-                        var attrName = "";
-                        var attrValue = "";
                         var attr = attrs[j];
-                        attrName = attr.Name;
-                        attrValue = attr.Value;
-                        ifm.ConfigAttribute.Add(attrName, attrValue);
+                        ifm.ConfigAttribute.Add(attr.Name, attr.Value);
                     }
                     List<ConfigSection> listConfig = new List<ConfigSection>();
                     var field = component.FirstChild;
